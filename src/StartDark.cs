@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StartDark : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+}
