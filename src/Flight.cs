@@ -552,6 +552,24 @@ public partial class Flight : MonoBehaviour
         return CollisionResult.None;
     }
 
+    /// <summary>
+    /// One probe: on a hit, the heading reflected off the surface, the surface normal and the hit's
+    /// fraction of the probe's length (0..1).
+    /// </summary>
+    CollisionResult testProd(Vector3 start, Vector3 end, out Vector3 newDirection, out Vector3 surfaceNormal, out float distance) {
+        RaycastHit hit;
+        if (Physics.Linecast(start, end, out hit)) {
+            newDirection = Vector3.Reflect((end - start).normalized, hit.normal);
+            surfaceNormal = hit.normal;
+            distance = hit.distance / Vector3.Distance(start, end);
+            return CollisionResult.HitWall;
+        }
+        newDirection = end - start;
+        surfaceNormal = Vector3.zero;
+        distance = 1;
+        return CollisionResult.None;
+    }
+
     public void OnTriggerEnter(Collider other) {
         
     }
