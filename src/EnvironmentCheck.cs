@@ -7,11 +7,13 @@ public class EnvironmentCheck : MonoBehaviour
 	bool overWater;
 
 	[EventRef]
+	public string WaterSound;
 	FMOD.Studio.EventInstance waterSound;
 
 	private void Start()
 	{
 		overWater = false;
+		waterSound = RuntimeManager.CreateInstance(WaterSound);
 	}
 
 	private void Update()

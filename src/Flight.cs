@@ -99,6 +99,7 @@ public partial class Flight : MonoBehaviour
         flapPrompt.SetActive(false);
         targetSpeed = flightSpeed;
         oldSpeed = flightSpeed;
+        aura = FindObjectOfType<Aura>();
         if(tutorial){
             StartCoroutine(this.FlapTutorial());
         }

@@ -214,10 +214,11 @@ public class ScreenShaderDispatch : MonoBehaviour {
   }
 
   void setRandomPaperOrientation() {
-    int random = Random.Range(0,3);
+    int random = Random.Range(0,4);
     while (random == flip) {
-      random = Random.Range(0,3);
+      random = Random.Range(0,4);
     }
+    flip = random;
     switch (random) {
     case 0:
       postShader.SetFloat(xMultHandle, 1f);

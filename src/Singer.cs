@@ -40,8 +40,8 @@ public class Singer : MonoBehaviour {
 	}
 
 	IEnumerator WaitRandomThenPlaySound(float minSeconds, float maxSeconds) {
-		// The delay is drawn between 0 and maxSeconds.
-		yield return new WaitForSeconds(Random.Range(0f, maxSeconds));
+		// The delay is drawn between minSeconds and maxSeconds.
+		yield return new WaitForSeconds(Random.Range(minSeconds, maxSeconds));
 		FMODUnity.RuntimeManager.PlayOneShot(SoundEvent, transform.position);
 		if(singparticles!=null)
 		{

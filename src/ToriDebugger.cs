@@ -10,6 +10,7 @@ public class ToriDebugger : MonoBehaviour {
 	public InputField inputField;
 	public GameObject canvas;
 	public bool consoleUp;
+	public GameObject bridgeIsland;
 
   public void Start() {
     inputField.DeactivateInputField();
@@ -53,6 +54,6 @@ public class ToriDebugger : MonoBehaviour {
   }
 
   public void UnlockBridgeIsland() {
-    
+    bridgeIsland.SetActive(true);
   }
 }

@@ -306,7 +306,7 @@ namespace UnityEngine
             ForEachLive("LateUpdate");
             Render();
             foreach (var d in destroys.ToList())
-                if (d.at <= now + 1e-6) { destroys.Remove(d); DestroyNow(d.obj); }
+                if (d.at <= now + 1e-6) { destroys.Remove(d); if (d.obj) DestroyNow(d.obj); }
             inFrame = false;
             SceneManagement.SceneManager.LoadPending();
         }
@@ -440,13 +440,14 @@ namespace UnityEngine
             return g;
         }
 
-        internal static void DestroyNow(Object obj)
+        /// <summary>OnDisable and OnDestroy for all of them first, then they are gone.</summary>
+        internal static void DestroyNow(params Object[] roots)
         {
-            if (obj == null) return;
             var gone = new List<Component>();
             var tree = new List<GameObject>();
-            if (obj is GameObject g) Collect(g, tree, gone);
-            else if (obj is Component c) gone.Add(c);
+            foreach (Object obj in roots)
+                if (obj is GameObject g) Collect(g, tree, gone);
+                else if (obj is Component c) gone.Add(c);
             foreach (MonoBehaviour b in gone.OfType<MonoBehaviour>().Where(b => b.awoken))
             {
                 if (b.onEnabled) Call(b, "OnDisable");
@@ -463,8 +464,11 @@ namespace UnityEngine
                 o.destroyed = true;
                 objects.Remove(o);
             }
-            if (obj is GameObject root) root.transform.parent?.children.Remove(root.transform);
-            obj.destroyed = true;
+            foreach (Object obj in roots)
+            {
+                if (obj is GameObject root) root.transform.parent?.children.Remove(root.transform);
+                obj.destroyed = true;
+            }
         }
 
         static void Collect(GameObject g, List<GameObject> tree, List<Component> gone)
@@ -477,7 +481,7 @@ namespace UnityEngine
         /// <summary>Destroys every object, as a scene load does.</summary>
         internal static void Clear()
         {
-            foreach (GameObject g in objects.Where(o => o.transform.parent == null).ToList()) DestroyNow(g);
+            DestroyNow(objects.Where(o => o.transform.parent == null).ToArray());
             destroys.Clear();
             invokes.Clear();
             routines.Clear();
