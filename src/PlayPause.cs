@@ -21,7 +21,7 @@ public class PlayPause : MonoBehaviour
     void Update()
     { //Press esc to pause
         // The start menu must be hidden; pausing hands the cursor back and stops flight.
-        if (Input.GetKeyDown("escape") && StartMenu.GetComponent<Canvas>().enabled == false)
+        if (Input.GetKeyDown("escape") && StartMenu.GetComponent<Canvas>().enabled == false && PauseMenu.GetComponent<Canvas>().enabled == false)
         {
             gameObject1.GetComponent<HideMouse>().enabled = false;
             Cursor.lockState = CursorLockMode.None;

@@ -283,7 +283,6 @@ public class ScreenShaderDispatch : MonoBehaviour {
 
 
   void Flash(RenderTexture src, RenderTexture dest) {
-  	flashT += Time.deltaTime;
   	Shader.SetGlobalFloat("flashTime", flashCurve.Evaluate(flashT));
   	Graphics.Blit(src, dest, flashMat);
   }
