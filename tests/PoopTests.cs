@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -22,5 +23,25 @@ public class PoopTests
         Assert.False(poop.Satisfied(Auras(true, true)));
         Assert.False(poop.Satisfied(Auras(false, false)));
         Assert.False(poop.Satisfied(Auras(false, true)));
+    }
+
+    [Fact]
+    public void OrHoldsWhenEitherSideHolds()
+    {
+        var poop = new Poop("(| 1 (& 0 2))");
+        Assert.True(poop.Satisfied(Auras(false, true, false)));
+        Assert.True(poop.Satisfied(Auras(true, false, true)));
+        Assert.False(poop.Satisfied(Auras(true, false, false)));
+    }
+
+    [Fact]
+    public void ParseErrorsPrintAndLeaveAConditionThatThrows()
+    {
+        foreach (var (expr, message) in new[] { ("x", "'x'"), ("(^ 0 1)", "'^'"), ("(& 0)", "'&' expects 2"), ("(| 0 1 0)", "'|' expects 2") })
+        {
+            Poop poop = null;
+            Assert.Contains(message, Play.Output(() => poop = new Poop(expr)));
+            Assert.Throws<NullReferenceException>(() => poop.Satisfied(Auras(true, true)));
+        }
     }
 }
