@@ -24,10 +24,8 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Collider collider { get; set; }
     }
 
     public static class Physics
@@ -52,7 +50,7 @@ namespace UnityEngine
                 if (t > length || t >= best) continue;
                 best = t;
                 Vector3 point = start + dir * t;
-                hitInfo = new RaycastHit { point = point, normal = (point - c.transform.position).normalized, distance = t, collider = c };
+                hitInfo = new RaycastHit { normal = (point - c.transform.position).normalized, distance = t };
             }
             return best != float.MaxValue;
         }

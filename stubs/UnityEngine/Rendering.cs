@@ -22,7 +22,6 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(string name, float value) => globals[name] = value;
-        public static float GetGlobalFloat(string name) => globals.TryGetValue(name, out float v) ? v : 0;
     }
 
     public class Material : Object
@@ -49,14 +48,10 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => properties[Shader.PropertyToID(name)] = value;
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name));
         public void SetMatrix(string name, Matrix4x4 value) => properties[Shader.PropertyToID(name)] = value;
-        public Matrix4x4 GetMatrix(string name) => Get<Matrix4x4>(Shader.PropertyToID(name));
         public void SetVectorArray(string name, Vector4[] values) => properties[Shader.PropertyToID(name)] = values.ToArray();
         public Vector4[] GetVectorArray(string name) => Get<Vector4[]>(Shader.PropertyToID(name));
         public void SetFloatArray(string name, float[] values) => properties[Shader.PropertyToID(name)] = values.ToArray();
-        public float[] GetFloatArray(string name) => Get<float[]>(Shader.PropertyToID(name));
-        public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 
     public class Texture : Object
