@@ -27,7 +27,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<int, object> properties = new Dictionary<int, object>();
-        readonly HashSet<string> keywords = new HashSet<string>();
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = -1;
 
@@ -51,7 +50,8 @@ namespace UnityEngine
         public void SetVectorArray(string name, Vector4[] values) => properties[Shader.PropertyToID(name)] = values.ToArray();
         public Vector4[] GetVectorArray(string name) => Get<Vector4[]>(Shader.PropertyToID(name));
         public void SetFloatArray(string name, float[] values) => properties[Shader.PropertyToID(name)] = values.ToArray();
-        public void DisableKeyword(string keyword) => keywords.Remove(keyword);
+        // No shader keywords are modelled, so none is ever on to switch off.
+        public void DisableKeyword(string keyword) { }
     }
 
     public class Texture : Object
