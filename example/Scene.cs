@@ -167,13 +167,13 @@ public static class GameScene
         Aura first = MakeAura("Aura 0", island.transform, 100, true);
         progression.auras = new[] { first };
         progression.condition1 = "0";
-        progression.condition2 = "(& 0 (~ 0))";
+        progression.condition2 = "(~ (~ 0))";
         progression.condition3 = "(| 0 0)";
         progression.major1 = MakeAura("Major Aura 1", island.transform, 160, false);
         GameObject moonIsland = Make("Moon Island", null, 300, 0, 400, false);
         progression.major1.gameObject.AddComponent<UnlockMoonIsland>().moonIsland = moonIsland;
         progression.major2 = MakeAura("Major Aura 2", island.transform, 220, false);
-        progression.major3 = MakeAura("Major Aura 3", island.transform, 260, false);
+        progression.major3 = MakeAura("Major Aura 3", island.transform, 330, false);
         progression.baseColor = new Color(0.8f, 0.75f, 0.7f);
         progression.islandSkyColorBottom = new Color(1, 0.6f, 0.4f);
         progression.islandSkyColorMid = new Color(0.9f, 0.5f, 0.6f);
@@ -296,6 +296,10 @@ public static class GameScene
         regalia.AddComponent<Regalia>();
         Rend<MeshRenderer>(regalia);
         Trigger(regalia, 5);
+        // A sea stack beyond the regalia: the one solid rock on the bird's line.
+        GameObject stack = Make("Sea Stack", null, 0, 10, 400);
+        Rend<MeshRenderer>(stack);
+        stack.AddComponent<SphereCollider>().radius = 10;
         Video video = Make("Video", null, 0, 0, 0).AddComponent<Video>();
         video.player = video.gameObject.AddComponent<VideoPlayer>();
         video.player.clip = new VideoClip { name = "Opening", width = 1920, height = 1080 };

@@ -37,6 +37,7 @@ public class PlayPause : MonoBehaviour
             Cursor.lockState = CursorLockMode.Locked;
             Cursor.visible = false;
             gameObject2.GetComponent<Flight>().enabled = true;
+            GUI.SetActive(true);
             PauseMenu.GetComponent<Canvas>().enabled = false;
         }
 

@@ -50,15 +50,14 @@ public class FlightTests
     }
 
     [Fact]
-    public void SolidColliderBesideThePathBendsTheHeadingAway()
+    public void FlyingStraightOnSwervesAwayFromTheSeaStack()
     {
         Flight flight = Play.LoadFlying();
-        var wall = new GameObject("Wall");
-        wall.transform.position = new Vector3(3, 10, 20);
-        wall.AddComponent<SphereCollider>().radius = 4;
-        Play.Frames(10);
-        Assert.True(flight.turnPercent < 0);
-        Assert.True(flight.transform.forward.x < -0.05f);
+        Play.Frames(2100);
+        Assert.Equal(new Vector3(0, 0, 1), flight.transform.forward);
+        Play.Frames(240);
+        Assert.True(Mathf.Abs(flight.transform.forward.x) > 0.9f);
+        Assert.True(flight.transform.position.z < 390);
     }
 
     [Fact]

@@ -73,16 +73,17 @@ public class IslandTests
         Assert.False(tree.activeSelf);
         Text[] lines = GameObject.Find("Poem Canvas").GetComponentsInChildren<Text>();
         Assert.Equal(p.poemLine1, lines[0].text);
-        float peak0 = 0, peak1 = 0;
-        for (int i = 0; i < 900; i++)
+        // Flying straight on, with a right click inside each major aura once it is reached.
+        var peak = new float[4, 3];
+        for (int i = 0; i < 1500; i++)
         {
-            Play.Frames(1);
-            peak0 = Math.Max(peak0, lines[0].color.a);
-            peak1 = Math.Max(peak1, lines[1].color.a);
+            if (p.currentStage < 2) Assert.False(p.major3.gameObject.activeSelf);
+            bool inside = new[] { p.major2, p.major3 }.Any(a => a != null && a.gameObject.activeSelf && a.inside);
+            Play.Frames(1, inside ? new[] { "mouse1" } : new string[0]);
+            for (int l = 0; l < 3; l++) peak[p.currentStage, l] = Math.Max(peak[p.currentStage, l], lines[l].color.a);
         }
-        Assert.Equal(1f, peak0, 3);
-        Assert.Equal(0f, peak1);
-        Assert.Equal(0f, lines[0].color.a, 3);
+        Assert.Equal(3, p.currentStage);
+        Assert.Equal(new[] { 1f, 0, 0, 1, 1, 0, 1, 1, 1 }, Enumerable.Range(3, 9).Select(k => (float)Math.Round(peak[k / 3, k % 3], 3)));
     }
 
     [Fact]

@@ -133,7 +133,7 @@ public class WorldTests
         Assert.Equal((CursorLockMode.None, true, false, false, true), (Cursor.lockState, Cursor.visible, flight.enabled, menu.GUI.activeSelf, pause.enabled));
         Play.Frames(1);
         Play.Frames(1, "escape");
-        Assert.Equal((CursorLockMode.Locked, false, true, false), (Cursor.lockState, Cursor.visible, flight.enabled, pause.enabled));
+        Assert.Equal((CursorLockMode.Locked, false, true, true, false), (Cursor.lockState, Cursor.visible, flight.enabled, menu.GUI.activeSelf, pause.enabled));
     }
 
     [Fact]
