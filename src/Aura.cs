@@ -243,8 +243,8 @@ public class Aura : MonoBehaviour
 						Singer[] singers = obj.GetComponentsInChildren<Singer>();
 						foreach (Singer singer in singers)
 						{
-							// Inactive singers are skipped.
-							if (singer.gameObject.activeInHierarchy)
+							// Inactive singers are skipped, and so is obj's own, which the message has reached.
+							if (singer.gameObject.activeInHierarchy && singer.gameObject != obj)
 							{
 								singer.StartSinging();
 							}

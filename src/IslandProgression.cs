@@ -312,7 +312,7 @@ public class IslandProgression : MonoBehaviour
             // Exponential ease-out of 1 - 2^(-10t), which reaches about 0.999 at the end and not
             // exactly 1.
             poemBG.color = new Color(poemBG.color.r, poemBG.color.g, poemBG.color.b, -Mathf.Pow(2, -10 * (t / timeToWhite)) + 1);
-            yield return new WaitForSeconds(1f / 60f);
+            yield return null;
         }
         yield return new WaitForSeconds(0.5f);
         float timeToTarget = 1f;
@@ -328,7 +328,7 @@ public class IslandProgression : MonoBehaviour
                 atTarget = true;
             }
             poemBG.color = new Color(poemBG.color.r, poemBG.color.g, poemBG.color.b, 1 - alphaDif * (-Mathf.Pow(2, -10 * (t / timeToTarget)) + 1));
-            yield return new WaitForSeconds(1f / 60f);
+            yield return null;
         }
         yield return new WaitForSeconds(.25f);
         float timePerLine = 1.0f;
@@ -340,7 +340,7 @@ public class IslandProgression : MonoBehaviour
                 t = Mathf.Min(t + Time.deltaTime, timePerLine);
                 // Cosine ease-in-out from 0 to 1 over timePerLine.
                 poem[i].color = new Color(poem[i].color.r, poem[i].color.g, poem[i].color.b, -0.5f * (Mathf.Cos(Mathf.PI * (t / (timePerLine))) - 1));
-                yield return new WaitForSeconds(1f / 60f);
+                yield return null;
             }
         }
         float pausePerLine = 1;
@@ -357,7 +357,7 @@ public class IslandProgression : MonoBehaviour
             // The backdrop starts at about 0.77 and drops by a full 1, so it goes below zero near
             // the end; Unity clamps it when drawing.
             poemBG.color = new Color(poemBG.color.r, poemBG.color.g, poemBG.color.b, (poemBGalpha / 255) - (-0.5f * (Mathf.Cos(Mathf.PI * (t / (timeToFadeOut))) - 1)));
-            yield return new WaitForSeconds(1f / 60f);
+            yield return null;
         }
         poemShowing = false;
     }

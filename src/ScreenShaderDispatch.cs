@@ -300,7 +300,10 @@ public class ScreenShaderDispatch : MonoBehaviour {
   		// Scales the step so the flash spans flashDuration seconds. Past 1 it stops and resets,
   		// ready for the next StartFlash.
   		flashT += Time.deltaTime / flashDuration;
-  		Flash(distributionTemp, distributionTemp);
+  		RenderTexture flashTemp = RenderTexture.GetTemporary(src.descriptor);
+  		Flash(distributionTemp, flashTemp);
+  		Graphics.Blit(flashTemp, distributionTemp);
+  		RenderTexture.ReleaseTemporary(flashTemp);
   		if (flashT > 1) {
   			startFlash = false;
   			flashT = 0;

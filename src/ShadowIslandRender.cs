@@ -49,6 +49,18 @@ public class ShadowIslandRenderHelper : MonoBehaviour {
 		// Parts append to this buffer; it runs after the skybox.
 		Camera.main.AddCommandBuffer(CameraEvent.AfterSkybox, parts);
 	}
+
+	public void Update() {
+		// Parts record their draws again every LateUpdate, so the last frame's are dropped first.
+		parts.Clear();
+	}
+
+	public void OnDestroy() {
+		if (Camera.main != null) {
+			Camera.main.RemoveCommandBuffer(CameraEvent.AfterSkybox, parts);
+		}
+		parts.Release();
+	}
 	
 	public int MatrixHandle {
 		get {

@@ -49,7 +49,10 @@ public class SkyColorCenterPoint : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		// Refreshes the selector's cached list. Requires a SkyColorSelector in the scene.
-		FindObjectOfType<SkyColorSelector>().UpdateSkyColorPoints();
+		// Refreshes the selector's cached list, unless the selector is already gone.
+		SkyColorSelector selector = FindObjectOfType<SkyColorSelector>();
+		if (selector != null) {
+			selector.UpdateSkyColorPoints();
+		}
 	}
 }

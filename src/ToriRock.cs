@@ -20,11 +20,11 @@ public class ToriRock : MonoBehaviour {
 
   /// <summary>
   /// Prefix match over nameOfCorrectSound's length. A longer name still matches, a shorter one
-  /// throws IndexOutOfRangeException, and an empty expected name matches anything.
+  /// does not, and an empty expected name matches anything.
   /// </summary>
   public bool IsCorrectSound(string name) {
     for (int i = 0; i < nameOfCorrectSound.Length; i++) {
-      if (name[i] != nameOfCorrectSound[i]) return false;
+      if (i >= name.Length || name[i] != nameOfCorrectSound[i]) return false;
     }
     return true;
   }

@@ -11,6 +11,7 @@ public class WalkForward : StateMachineBehaviour {
   /// The destination is fixed on entry: walkDistance along the current facing.
   /// </summary>
   override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+    percentComplete = 0;
     startPosition = animator.gameObject.transform.position;
     endPosition = startPosition + animator.gameObject.transform.forward * walkDistance;
     Debug.Log(startPosition + ", " + endPosition);

@@ -199,6 +199,9 @@ public class FlightTests
         Play.Frames(40);
         Assert.Equal(from + tori.forward * 2, tori.position);
         Assert.True(anim.GetBool("walkFinished"));
+        anim.Play("Walking");
+        Play.Frames(30);
+        Assert.Equal(from + tori.forward * 3, tori.position);
     }
 
     [Fact]

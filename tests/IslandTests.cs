@@ -188,7 +188,7 @@ public class IslandTests
         ToriRock rock = Play.Get<ToriRock>("Moon Rock");
         Assert.True(rock.IsCorrectSound("Moonlight"));
         Assert.False(rock.IsCorrectSound("Sun"));
-        Assert.Throws<IndexOutOfRangeException>(() => rock.IsCorrectSound("Moo"));
+        Assert.False(rock.IsCorrectSound("Moo"));
     }
 
     [Fact]

@@ -77,6 +77,7 @@ public class WorldTests
         screen.StartFlash();
         Play.Frames(120);
         Assert.InRange(Graphics.Blits.Count(b => b.mat == screen.flashMat), 59, 61);
+        Assert.DoesNotContain(Graphics.Blits, b => b.source == b.dest);
     }
 
     [Fact]
@@ -204,7 +205,7 @@ public class WorldTests
         Play.Frames(3);
         CommandBuffer buffer = Assert.Single(Camera.main.GetCommandBuffers(CameraEvent.AfterSkybox));
         var frame = new[] { "SetGlobalMatrix", "Shadow Gate", "SetGlobalMatrix", "Shadow Rock" };
-        Assert.Equal(frame.Concat(frame).Concat(frame), buffer.Calls.Select(c => c.value is Mesh m ? m.name : c.call));
+        Assert.Equal(frame, buffer.Calls.Select(c => c.value is Mesh m ? m.name : c.call));
     }
 
     [Fact]

@@ -113,6 +113,7 @@ namespace UnityEngine
         /// <summary>Every blit asked for, in order: what the host reads in place of a picture.</summary>
         public static readonly List<(Texture source, RenderTexture dest, Material mat)> Blits = new List<(Texture, RenderTexture, Material)>();
         public static void Blit(Texture source, RenderTexture dest, Material mat) => Blits.Add((source, dest, mat));
+        public static void Blit(Texture source, RenderTexture dest) => Blits.Add((source, dest, null));
     }
 
     public static class GL
@@ -160,6 +161,11 @@ namespace UnityEngine
             buffers[evt].Add(buffer);
         }
 
+        public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
+        {
+            if (buffers.ContainsKey(evt)) buffers[evt].Remove(buffer);
+        }
+
         public CommandBuffer[] GetCommandBuffers(CameraEvent evt) => buffers.TryGetValue(evt, out var list) ? list.ToArray() : new CommandBuffer[0];
     }
 
@@ -205,5 +211,7 @@ namespace UnityEngine.Rendering
         public readonly List<(string call, object value)> Calls = new List<(string, object)>();
         public void SetGlobalMatrix(int nameID, Matrix4x4 value) => Calls.Add(("SetGlobalMatrix", value));
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material) => Calls.Add(("DrawMesh", mesh));
+        public void Clear() => Calls.Clear();
+        public void Release() => Calls.Clear();
     }
 }
