@@ -45,7 +45,7 @@ public class Regalia : MonoBehaviour
                 atWhite = true;
             }
             poemBG.color = new Color(poemBG.color.r, poemBG.color.g, poemBG.color.b, -Mathf.Pow(2, -10 * (t / timeToWhite)) + 1);
-            yield return new WaitForSeconds(1f / 60f);
+            yield return null;
         }
         yield return new WaitForSeconds(0.5f);
 
@@ -59,7 +59,7 @@ public class Regalia : MonoBehaviour
             // The cosine fade brings the shared backdrop back to alpha 0 and not to its poem
             // alpha.
             poemBG.color = new Color(poemBG.color.r, poemBG.color.g, poemBG.color.b, 1 - (-0.5f * (Mathf.Cos(Mathf.PI * (t / (timeToFadeOut))) - 1)));
-            yield return new WaitForSeconds(1f / 60f);
+            yield return null;
         }
         Destroy(this.gameObject);
     }
