@@ -112,8 +112,7 @@ namespace UnityEngine
     {
         /// <summary>Every blit asked for, in order: what the host reads in place of a picture.</summary>
         public static readonly List<(Texture source, RenderTexture dest, Material mat)> Blits = new List<(Texture, RenderTexture, Material)>();
-        public static void Blit(Texture source, RenderTexture dest, Material mat) => Blits.Add((source, dest, mat));
-        public static void Blit(Texture source, RenderTexture dest) => Blits.Add((source, dest, null));
+        public static void Blit(Texture source, RenderTexture dest, Material mat = null) => Blits.Add((source, dest, mat));
     }
 
     public static class GL
