@@ -87,8 +87,7 @@ public class Aura : MonoBehaviour
         foreach (GameObject obj in effected)
         {
             var childRs = obj.GetComponentsInChildren<SkinnedMeshRenderer>();
-			var colliders = obj.GetComponentsInChildren<MeshRenderer>();
-			var sparkles = obj.GetComponentsInChildren<ParticleSystemRenderer>();
+			var meshRs = obj.GetComponentsInChildren<MeshRenderer>();
 
             foreach (SkinnedMeshRenderer rend in childRs)
 			 {
@@ -104,16 +103,16 @@ public class Aura : MonoBehaviour
 				sr.Add(rend);
 			}
 
-			foreach(MeshRenderer col in colliders)
+			foreach(MeshRenderer rend in meshRs)
 			{
-				foreach (Material mat in col.materials) 
+				foreach (Material mat in rend.materials) 
 				{
 					Color c = mat.color;
 					c.a = 0;
 
 					mat.color = c;
 				}
-                mr.Add(col);
+                mr.Add(rend);
 			}
 
 
@@ -253,8 +252,6 @@ public class Aura : MonoBehaviour
 
 					bird.Chirp();
 
-					SkyColorCenterPoint selfCenter = GetComponent<SkyColorCenterPoint>();
-
 					// The tracker is only set through Activate, so an aura enabled any other way
 					// reports no progress.
 					if (progressionTracker != null)
@@ -291,9 +288,9 @@ public class Aura : MonoBehaviour
                 }
             }
 
-            foreach (MeshRenderer col in mr)
+            foreach (MeshRenderer rend in mr)
             {
-                foreach (Material mat in col.materials)
+                foreach (Material mat in rend.materials)
                 {
                     Color c = mat.color;
                     c.a = alpha;
@@ -326,9 +323,9 @@ public class Aura : MonoBehaviour
 			}
 		}
 
-		foreach (MeshRenderer col in mr)
+		foreach (MeshRenderer rend in mr)
 		{
-			foreach (Material mat in col.materials)
+			foreach (Material mat in rend.materials)
 			{
 				Color c = mat.color;
 				c.a = 1f;
