@@ -195,56 +195,56 @@ public class IslandProgression : MonoBehaviour
         switch (stage)
         {
             case 0:
-                foreach (ProgressionObject T in pObjects)
+                foreach (ProgressionObject obj in pObjects)
                 {
-                    if ((T) != null)
+                    if (obj != null)
                     {
-                        T.gameObject.SetActive(T.activeStage0);
+                        obj.gameObject.SetActive(obj.activeStage0);
                     }
                 }
                 break;
             case 1:
-                foreach (ProgressionObject T in pObjects)
+                foreach (ProgressionObject obj in pObjects)
                 {
-                    if ((T) != null)
+                    if (obj != null)
                     {
-                        T.gameObject.SetActive(T.activeStage1);
+                        obj.gameObject.SetActive(obj.activeStage1);
                     }
                 }
                 break;
             case 2:
-                foreach (ProgressionObject T in pObjects)
+                foreach (ProgressionObject obj in pObjects)
                 {
-                    if ((T) != null)
+                    if (obj != null)
                     {
-                        T.gameObject.SetActive(T.activeStage2);
+                        obj.gameObject.SetActive(obj.activeStage2);
                     }
                 }
                 break;
             case 3:
-                foreach (ProgressionObject T in pObjects)
+                foreach (ProgressionObject obj in pObjects)
                 {
-                    if ((T) != null)
+                    if (obj != null)
                     {
-                        T.gameObject.SetActive(T.activeStage3);
+                        obj.gameObject.SetActive(obj.activeStage3);
                     }
                 }
                 break;
             case 4:
-                foreach (ProgressionObject T in pObjects)
+                foreach (ProgressionObject obj in pObjects)
                 {
-                    if ((T) != null)
+                    if (obj != null)
                     {
-                        T.gameObject.SetActive(T.activeStage4);
+                        obj.gameObject.SetActive(obj.activeStage4);
                     }
                 }
                 break;
             case 5:
-                foreach (ProgressionObject T in pObjects)
+                foreach (ProgressionObject obj in pObjects)
                 {
-                    if ((T) != null)
+                    if (obj != null)
                     {
-                        T.gameObject.SetActive(T.activeStage5);
+                        obj.gameObject.SetActive(obj.activeStage5);
                     }
                 }
                 break;
