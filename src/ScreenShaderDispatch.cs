@@ -38,7 +38,7 @@ public class ScreenShaderDispatch : MonoBehaviour {
 
   int frame = 0;
 
-  float twentyFourT = 0.0f;
+  float paperChangeT = 0.0f;
 
   RenderTexture grainMap;
 
@@ -253,7 +253,7 @@ public class ScreenShaderDispatch : MonoBehaviour {
 	// Update is called once per frame
   public void Update () {
     UpdateDistanceEffectItems();
-    twentyFourT += Time.deltaTime;
+    paperChangeT += Time.deltaTime;
     // One cross-fade takes a third of a second: +3 per second, reset once past 1.
     noiseLerp += Time.deltaTime * 3;
 
@@ -272,10 +272,10 @@ public class ScreenShaderDispatch : MonoBehaviour {
 
     // Eight paper changes per second. Subtracting 0.125 instead of zeroing keeps the rate steady
     // when a frame overshoots.
-    if (twentyFourT > 0.125f) {
+    if (paperChangeT > 0.125f) {
       postShader.SetTexture("_WoodBlockPrint", randomPaperTexture());
       setRandomPaperOrientation();
-      twentyFourT -= 0.125f;
+      paperChangeT -= 0.125f;
     }
     
     postShader.SetFloat("noiseLerp", noiseLerp);
