@@ -27,9 +27,8 @@ public class Singer : MonoBehaviour {
 		int eventLength;
 		eventDescription.getLength(out eventLength);
 		
-		float elLength = eventLength;
 		// FMOD reports length in milliseconds, so 2500 gives 2.5 s.
-		waitSecondsMin = elLength / 1000 ;
+		waitSecondsMin = eventLength / 1000f;
 
 	}
 

@@ -10,7 +10,7 @@ public class SpawnWind : MonoBehaviour
     {
       for (int i = 0; i < spawnLocations.Length; i++)
       {
-        curlyWindClone[0] = Instantiate(curlyWindPrefab[0], spawnLocations[i].transform.position, Quaternion.Euler(0,0,0)) as GameObject;
+        curlyWindClone[0] = Instantiate(curlyWindPrefab[0], spawnLocations[i].transform.position, Quaternion.Euler(0,0,0));
         // Each clone is destroyed after two seconds.
         Destroy(curlyWindClone[0], 2);
       }
