@@ -7,16 +7,16 @@ public class OrbTable : Dictionary<string, ParticleSystem>
 {
     public GameObject Get(string fullName)
     {
-        ParticleSystem tab;
+        ParticleSystem orb;
         int i = 0; // the length of the obj name it has to be before " (clone)"
         // The name must contain a space, or the index runs past the end and throws.
-        while (fullName.ToCharArray()[i] != ' ')
+        while (fullName[i] != ' ')
         {
             i++;
         }
-        if (TryGetValue(fullName.Substring(0, i), out tab))
+        if (TryGetValue(fullName.Substring(0, i), out orb))
         {
-            return tab.gameObject;
+            return orb.gameObject;
         }
         else return null;
     }
