@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using FMODUnity;
 
-public partial class Flight : MonoBehaviour
+public class Flight : MonoBehaviour
 {
     [HideInInspector]
     public float timeLeftToPickup;
